@@ -312,6 +312,7 @@ public class TermForm : Form
 			if (info != null)
 				info.Close();
 			info = null;
+			m_bStopSending = true;
 			BaseTerm.term.Close();
 			buttonO.Tag = "0";
 			buttonO.Text = "Offline";
@@ -329,6 +330,7 @@ public class TermForm : Form
 					buttonO.Text = "Online";
 					SaveButton.Enabled = true;
 					SaveMenuItem.Enabled = true;
+					start();
 				}
 				else
 					ShowMsg(">>>> PORT UNAVAILABLE");

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.ComponentModel;
 using System.Windows.Forms;
+using Channel;
 
 namespace GPS_Splitter
 {
@@ -74,13 +75,13 @@ namespace GPS_Splitter
 			// The item order above must match the numeric order of Channel.ChannelType. Every
 			// switch in this form casts SelectedIndex to that enum, so adding or reordering items
 			// without changing the enum would show and start the wrong output.
-			OutputComboBox.SelectedIndex = (int) Channel.getDefaultChannelType();
+			OutputComboBox.SelectedIndex = (int) Channel.Channel.getDefaultChannelType();
 
-			m_TCPClientParameter = Channel.getDefaultTCPParameter();
-			m_MulticastSenderParameter = Channel.getDefaultMulticastParameter();
-			m_HTTPClientParameter = Channel.getDefaultHTTPParameter();
+			m_TCPClientParameter = Channel.Channel.getDefaultTCPParameter();
+			m_MulticastSenderParameter = Channel.Channel.getDefaultMulticastParameter();
+			m_HTTPClientParameter = Channel.Channel.getDefaultHTTPParameter();
 
-			m_OutputFileParameter = Channel.getDefaultFileParameter();
+			m_OutputFileParameter = Channel.Channel.getDefaultFileParameter();
 			
 			// display channel parameter in textbox
 			setParameterTextBox();
@@ -498,8 +499,10 @@ namespace GPS_Splitter
 				case Channel.ChannelType.HTTP:
 					oc.m_Channel = getHTTPClient();
 					oc.m_Name = m_HTTPClientParameter.ip + ":" + m_HTTPClientParameter.port;
-					// The HTTP case always reports offline, whatever state the client is in.
-					oc.m_bOnline = false;
+					if (oc.m_Channel != null)
+					{
+						oc.m_bOnline = getHTTPClient().isRunning();
+					}
 					oc.m_Parameter = getHTTPParameter();
 				break;
 
@@ -634,7 +637,7 @@ namespace GPS_Splitter
 						setOfflineStatus();
 					}
 				}
-				catch (Service.CommPortException ee)
+				catch (JH.CommBase.CommPortException ee)
 				{
 					this.showMessageBox(ee.Message);
 				}

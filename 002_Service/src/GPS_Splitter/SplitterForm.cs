@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using System.IO;
 using Service;
 using Channel;
+using JH.CommBase;
 
 namespace GPS_Splitter
 {
@@ -148,6 +149,7 @@ namespace GPS_Splitter
             // Select PortSettings
             // 
             m_CommTerm = new Service.SerialInterfaceReader ();
+            m_CommTerm.inputDataEvent +=  new Service.inputDataHandler (serialinterface_inputDataEvent);
 
             // input data
             InputComboBox.Items.AddRange(new object[] {
@@ -236,6 +238,7 @@ namespace GPS_Splitter
             {
                 OutputChannel oc = (OutputChannel) enumerator.Current;
                 INewOutputChannel outputObj = (Service.INewOutputChannel) oc.m_Channel;
+                if (outputObj == null || !outputObj.isRunning()) continue;
                 outputObj.send (data);
                 Console.WriteLine("Sent: "+data);
 
@@ -935,7 +938,6 @@ namespace GPS_Splitter
                     // after reception of a NMEA Message
                     // 1) look for matching Output Channel objects (  $GPRMC)
                     // 2) send input to output
-                    m_CommTerm.inputDataEvent +=  new Service.inputDataHandler (serialinterface_inputDataEvent);
                     m_CommTerm.start();
                     Console.WriteLine ("SerialInterfaceReader startet");
                     
@@ -1259,7 +1261,7 @@ namespace GPS_Splitter
                 OutputChannel oc = (OutputChannel)m_OutputChannels[cr["Name"]];
                 // A name missing from the Hashtable yields null. Nothing is stopped then, but the
                 // row and any key are still removed.
-                if (oc != null) {
+                if (oc != null && oc.m_Channel != null) {
                     ((INewOutputChannel) oc.m_Channel).stop();
                 }
 

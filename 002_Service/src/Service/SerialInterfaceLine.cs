@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using JH.CommBase;
 
 namespace Service
 {

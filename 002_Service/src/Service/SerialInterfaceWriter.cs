@@ -27,9 +27,8 @@ namespace Service
 		// interface for NewOutputChannel
 		public long start()
 		{
-			// The flag is set before opening, so isRunning() returns true even if open() throws.
-			m_bRunning = true;			
 			open();
+			m_bRunning = Online;
 			return 0;
 		}
 		public long stop()
