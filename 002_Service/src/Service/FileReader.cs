@@ -45,6 +45,7 @@ namespace Service
 			m_bStop = false;
 			m_ReadThread = new Thread(new ThreadStart(readFile));
 			m_ReadThread.Name = "FileReader";
+			m_ReadThread.IsBackground = true;
 			m_ReadThread.Start();
 			return 0;
 		}

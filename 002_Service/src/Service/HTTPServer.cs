@@ -82,6 +82,7 @@ namespace Service
 			m_Listener.Start();
 			m_ServerThread = new Thread(new ThreadStart(serve));
 			m_ServerThread.Name = "HTTPServer";
+			m_ServerThread.IsBackground = true;
 			m_ServerThread.Start();
 			return 0;
 		}

@@ -66,6 +66,7 @@ namespace Service
 			m_Socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, m_TTL);
 			m_ReceiveThread = new Thread(new ThreadStart(receive));
 			m_ReceiveThread.Name = "MulticastReceiver";
+			m_ReceiveThread.IsBackground = true;
 			m_ReceiveThread.Start();
 			return 0;
 		}

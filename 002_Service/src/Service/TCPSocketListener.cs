@@ -32,6 +32,7 @@ namespace Service
 		{
 			m_clientListenerThread = new Thread(new ThreadStart(SocketListenerThreadStart));
 			m_clientListenerThread.Name = "TCPSocketListener";
+			m_clientListenerThread.IsBackground = true;
 			m_clientListenerThread.Start();
 		}
 
