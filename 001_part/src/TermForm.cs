@@ -67,8 +67,16 @@ public class TermForm : Form
 		BaseTerm.term.SendCtrl("LF");
 	}
 
+	private delegate void LogDelegate(string line);
+
 	private void logLine(string line)
 	{
+		// The sending thread calls this, and OutputTextBox must be written on the UI thread.
+		if (InvokeRequired)
+		{
+			BeginInvoke(new LogDelegate(logLine), new object[] { line });
+			return;
+		}
 		Color color = OutputTextBox.SelectionColor;
 		OutputTextBox.SelectionColor = Color.Green;
 		OutputTextBox.AppendText("Send " + DateTime.Now.ToLongTimeString());

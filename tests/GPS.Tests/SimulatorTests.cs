@@ -65,6 +65,8 @@ public class SimulatorTests
       online.PerformClick();
       Assert.True(PtyPair.Until(() => pty.Received.Length > sent, 3000));
       online.PerformClick();
+      // the sending thread ends within a second of Offline
+      PtyPair.Until(() => false, 1500);
 
       ((Button)find(BaseTerm.frm, "buttonClr")).PerformClick();
       Assert.Equal("", text.Text);

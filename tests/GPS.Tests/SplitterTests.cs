@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -79,6 +80,23 @@ public class SplitterTests : IDisposable
   private System.Data.DataTable grid()
   {
     return ((System.Data.DataSet)((DataGrid)find(m_Form, "OutputDataGrid")).DataSource).Tables["OutputDataTable"];
+  }
+
+  private static void save(string file, object settings)
+  {
+    StreamWriter w = new StreamWriter(file);
+    new System.Xml.Serialization.XmlSerializer(settings.GetType()).Serialize(w, settings);
+    w.Close();
+  }
+
+  /// <summary>
+  /// Clicks a row of the output grid.
+  /// </summary>
+  private void select(int row)
+  {
+    DataGrid outputs = (DataGrid)find(m_Form, "OutputDataGrid");
+    Rectangle cell = outputs.GetCellBounds(row, 0);
+    typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(outputs, new object[] { new MouseEventArgs(MouseButtons.Left, 1, cell.X + 2, cell.Y + 2, 0) });
   }
 
   /// <summary>
@@ -246,9 +264,7 @@ public class SplitterTests : IDisposable
     inputChannel.m_TCPParameter.port = 31005;
     inputChannel.m_HTTPParameter = Channel.Channel.getDefaultHTTPParameter();
     inputChannel.m_MulticastParameter = Channel.Channel.getDefaultMulticastParameter();
-    StreamWriter w = new StreamWriter(SplitterForm.DEFAULT_INPUTCHANNEL_FILE);
-    new SplitterForm().saveAsXML(w, inputChannel);
-    w.Close();
+    save(SplitterForm.DEFAULT_INPUTCHANNEL_FILE, inputChannel);
 
     start();
     Assert.Equal("File", find(m_Form, "InputComboBox").Text);
@@ -281,5 +297,115 @@ public class SplitterTests : IDisposable
     click(m_Form, "StatusButton");
     typeof(SplitterForm).GetMethod("Form_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_Form, new object[] { m_Form, new KeyEventArgs(Keys.Delete) });
     Assert.Equal("", monitor());
+  }
+  [Fact]
+  public void OutputsAddedOnlineGetEachLineWithTheirLineEnding()
+  {
+    using (PtyPair pty = new PtyPair())
+    {
+      start();
+      TcpListener tcp = new TcpListener(IPAddress.Loopback, 31007);
+      tcp.Start();
+      MulticastReceiver multicast = new MulticastReceiver(IPAddress.Parse("239.1.2.3"), 4712, IPAddress.Loopback);
+      HTTPServer http = new HTTPServer("localhost", 8003, "serverroot");
+      string received = "";
+      multicast.inputDataEvent += line => received += "mc:" + line + "|";
+      http.inputDataEvent += line => received += "http:" + line + "|";
+      multicast.start();
+      http.start();
+      try
+      {
+        addOutput(ChannelType.COMPort, ocf => ocf.getCOMParameter().port = pty.A, true);
+        addOutput(ChannelType.File, ocf => ocf.getFileParameter().filename = "out.gps", true);
+        addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31007, true);
+        addOutput(ChannelType.Multicast, ocf => ocf.getMulticastParameter().port = 4712, true);
+        addOutput(ChannelType.HTTP, ocf => ocf.getHTTPParameter().url = "http://localhost:8003/", true);
+        Assert.Equal(5, grid().Select("Status = 'Online'").Length);
+        Socket client = tcp.AcceptSocket();
+
+        // the line goes out on another thread, as an input hands it on
+        System.Threading.Thread input = new System.Threading.Thread(() => m_Form.splitter_inputDataEvent("$GPRMC,out"));
+        input.Start();
+        Assert.True(PtyPair.Until(() => !input.IsAlive && received.Contains("mc:") && pty.Received.Length > 0, 5000));
+        Assert.Equal("$GPRMC,out\r\n", pty.Received);
+        Assert.Equal("$GPRMC,out\n", File.ReadAllText("out.gps"));
+        byte[] buffer = new byte[64];
+        Assert.Equal("$GPRMC,out\n", Encoding.ASCII.GetString(buffer, 0, client.Receive(buffer)));
+        Assert.Equal("mc:$GPRMC,out|http:$GPRMC,out|", received.Replace("http:$GPRMC,out|mc:$GPRMC,out|", "mc:$GPRMC,out|http:$GPRMC,out|"));
+        client.Close();
+      }
+      finally
+      {
+        while (grid().Rows.Count > 0)
+        {
+          select(0);
+          onDialog(f => f.DialogResult = DialogResult.OK);
+          click(m_Form, "RemoveButton");
+        }
+        tcp.Stop();
+        multicast.stop();
+        http.stop();
+      }
+    }
+  }
+
+  [Fact]
+  public void UnavailablePortListsOfflineAndADuplicateNameIsRefused()
+  {
+    start();
+    string state = null;
+    addOutput(ChannelType.COMPort, ocf =>
+    {
+      ocf.getCOMParameter().port = "/nonexistent/tty";
+      click(ocf, "StatusButton");
+      state = find(ocf, "StatusButton").Text;
+    }, false);
+    Assert.Equal("Offline", state);
+    Assert.Equal("Offline", grid().Rows[0]["Status"]);
+
+    string message = null;
+    addOutput(ChannelType.COMPort, ocf =>
+    {
+      ocf.getCOMParameter().port = "/nonexistent/tty";
+      onDialog(f => { message = f.Text; f.DialogResult = DialogResult.OK; });
+    }, false);
+    Assert.Equal("Error", message);
+    Assert.Equal(1, grid().Rows.Count);
+  }
+
+  [Fact]
+  public void ModifyMovesTheRowToTheEndAndRemoveAsksFirst()
+  {
+    // a grid that Mono shows empty keeps its first row current: start with a saved output
+    OutputChannel saved = new OutputChannel();
+    saved.m_Name = "127.0.0.1:31008";
+    saved.m_ChannelType = ChannelType.TCP;
+    saved.m_Parameter = Channel.Channel.getDefaultTCPParameter();
+    ((TCPParameter)saved.m_Parameter).port = 31008;
+    save(SplitterForm.DEFAULT_OUTPUTCHANNEL_FILE, new OutputChannel[] { saved });
+    start();
+    addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31009, false);
+    DataGrid outputs = (DataGrid)find(m_Form, "OutputDataGrid");
+
+    select(0);
+    onDialog(f =>
+    {
+      Assert.Contains("TCP-Port: 31008", find(f, "OutputRichTextBox").Text);
+      ((OutputChannelForm)f).getTCPParameter().port = 31010;
+      f.DialogResult = DialogResult.OK;
+    });
+    click(m_Form, "ModifyButton");
+    Assert.Equal("127.0.0.1:31009", grid().Rows[0]["Name"]);
+    Assert.Equal("127.0.0.1:31010", grid().Rows[1]["Name"]);
+
+    select(1);
+    onDialog(f => f.DialogResult = DialogResult.Cancel);
+    click(m_Form, "RemoveButton");
+    Assert.Equal(2, grid().Rows.Count);
+    Assert.Equal(1, outputs.CurrentRowIndex);
+    onDialog(f => f.DialogResult = DialogResult.OK);
+    click(m_Form, "RemoveButton");
+    Assert.Equal(1, grid().Rows.Count);
+    Assert.Equal("127.0.0.1:31009", grid().Rows[0]["Name"]);
   }
 }

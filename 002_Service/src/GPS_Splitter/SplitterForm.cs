@@ -302,8 +302,18 @@ namespace GPS_Splitter
         /// SelectionColor applies to text appended after it is set. The time and source therefore
         /// appear green, and the data line appears in the colour that was active before.
         /// </summary>
+        private delegate void LogDelegate (string source, string line);
+
         private void logLine (string source, string line)
         {
+            // The inputs call this on their own threads, and textBoxR must be written on the UI
+            // thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke (new LogDelegate (logLine), new object[] {source, line});
+                return;
+            }
+
             // mark source in green
             Color oldColor = textBoxR.SelectionColor;
             textBoxR.SelectionColor = Color.Green;
