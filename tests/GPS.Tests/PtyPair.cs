@@ -74,4 +74,24 @@ public class PtyPair : IDisposable
     }
     return true;
   }
+
+  /// <summary>
+  /// Answers the next modal dialog that opens, as a user would.
+  /// </summary>
+  public static void OnDialog(Action<Form> answer)
+  {
+    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+    timer.Interval = 100;
+    timer.Tick += (s, e) =>
+    {
+      foreach (Form f in Application.OpenForms)
+        if (f.Modal && f.Visible)
+        {
+          timer.Stop();
+          answer(f);
+          return;
+        }
+    };
+    timer.Start();
+  }
 }

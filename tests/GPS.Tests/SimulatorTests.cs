@@ -25,7 +25,49 @@ public class SimulatorTests
     Assert.Equal("Save", form.Menu.MenuItems[0].MenuItems[0].Text);
     Assert.Equal("Exit", form.Menu.MenuItems[0].MenuItems[2].Text);
     Assert.Equal("About", form.Menu.MenuItems[1].MenuItems[0].Text);
+    string about = null;
+    form.Show();
+    PtyPair.OnDialog(f => { about = f.Text + ":" + find(f, "NameLabel").Text; f.DialogResult = DialogResult.OK; });
+    form.Menu.MenuItems[1].MenuItems[0].PerformClick();
+    Assert.Equal("About:GPS-Simulator", about);
     form.Dispose();
+  }
+
+  [Fact]
+  public void SettingsFileNamesThePortAndABadFileLoadsNothing()
+  {
+    string xml = "<SerialInterfaceSettings><port>/dev/ttyX</port><baudRate>4800</baudRate></SerialInterfaceSettings>";
+    SerialInterfaceSettings settings = SerialInterfaceSettings.LoadFromXML(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(xml)));
+    Assert.Equal("/dev/ttyX", settings.port);
+    Assert.Equal(4800, settings.baudRate);
+    Assert.Null(SerialInterfaceSettings.LoadFromXML(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("no settings"))));
+  }
+
+  [Fact]
+  public void SettingsDialogChangesPortAndBaudOnlyOnOk()
+  {
+    BaseTerm.settings = new SerialInterfaceSettings();
+    PtyPair.OnDialog(f => { find(f, "PortTextBox").Text = "/dev/ttyY"; find(f, "BaudComboBox").Text = "19200"; f.DialogResult = DialogResult.OK; });
+    BaseTerm.term.Settings();
+    Assert.Equal("/dev/ttyY", BaseTerm.settings.port);
+    Assert.Equal(19200, BaseTerm.settings.baudRate);
+    PtyPair.OnDialog(f => { find(f, "PortTextBox").Text = "/dev/ttyZ"; f.DialogResult = DialogResult.Cancel; });
+    BaseTerm.term.Settings();
+    Assert.Equal("/dev/ttyY", BaseTerm.settings.port);
+  }
+
+  [Fact]
+  public void PortThatDoesNotExistSaysSoAndStaysOffline()
+  {
+    BaseTerm.settings = new SerialInterfaceSettings();
+    BaseTerm.settings.port = "/nonexistent/tty";
+    BaseTerm.frm = new TermForm();
+    BaseTerm.frm.Show();
+    Button online = (Button)find(BaseTerm.frm, "buttonO");
+    online.PerformClick();
+    Assert.Contains(">>>> PORT UNAVAILABLE", find(BaseTerm.frm, "OutputTextBox").Text);
+    Assert.Equal("Offline", online.Text);
+    BaseTerm.frm.Dispose();
   }
 
   [Fact]

@@ -57,26 +57,6 @@ public class SplitterTests : IDisposable
     ((Button)find(form, button)).PerformClick();
   }
 
-  /// <summary>
-  /// Answers the next modal dialog that opens, as a user would.
-  /// </summary>
-  private static void onDialog(Action<Form> answer)
-  {
-    Timer timer = new Timer();
-    timer.Interval = 100;
-    timer.Tick += (s, e) =>
-    {
-      foreach (Form f in Application.OpenForms)
-        if (f.Modal && f.Visible)
-        {
-          timer.Stop();
-          answer(f);
-          return;
-        }
-    };
-    timer.Start();
-  }
-
   private System.Data.DataTable grid()
   {
     return ((System.Data.DataSet)((DataGrid)find(m_Form, "OutputDataGrid")).DataSource).Tables["OutputDataTable"];
@@ -104,7 +84,7 @@ public class SplitterTests : IDisposable
   /// </summary>
   private void addOutput(ChannelType type, Action<OutputChannelForm> setup, bool online)
   {
-    onDialog(f =>
+    PtyPair.OnDialog(f =>
     {
       OutputChannelForm ocf = (OutputChannelForm)f;
       ((ComboBox)find(ocf, "OutputComboBox")).SelectedIndex = (int)type;
@@ -134,10 +114,10 @@ public class SplitterTests : IDisposable
     Assert.Contains("Filename: ", parameters.Text);
 
     input.SelectedIndex = 3;
-    onDialog(f => { ((TCPSocketForm)f).setPort(31002); f.DialogResult = DialogResult.OK; });
+    PtyPair.OnDialog(f => { ((TCPSocketForm)f).setPort(31002); f.DialogResult = DialogResult.OK; });
     click(m_Form, "SettingsButton");
     Assert.Contains("TCP-Port: 31002", parameters.Text);
-    onDialog(f => { ((TCPSocketForm)f).setPort(31003); f.DialogResult = DialogResult.Cancel; });
+    PtyPair.OnDialog(f => { ((TCPSocketForm)f).setPort(31003); f.DialogResult = DialogResult.Cancel; });
     click(m_Form, "SettingsButton");
     Assert.Contains("TCP-Port: 31002", parameters.Text);
   }
@@ -339,7 +319,7 @@ public class SplitterTests : IDisposable
         while (grid().Rows.Count > 0)
         {
           select(0);
-          onDialog(f => f.DialogResult = DialogResult.OK);
+          PtyPair.OnDialog(f => f.DialogResult = DialogResult.OK);
           click(m_Form, "RemoveButton");
         }
         tcp.Stop();
@@ -367,7 +347,7 @@ public class SplitterTests : IDisposable
     addOutput(ChannelType.COMPort, ocf =>
     {
       ocf.getCOMParameter().port = "/nonexistent/tty";
-      onDialog(f => { message = f.Text; f.DialogResult = DialogResult.OK; });
+      PtyPair.OnDialog(f => { message = f.Text; f.DialogResult = DialogResult.OK; });
     }, false);
     Assert.Equal("Error", message);
     Assert.Equal(1, grid().Rows.Count);
@@ -388,7 +368,7 @@ public class SplitterTests : IDisposable
     DataGrid outputs = (DataGrid)find(m_Form, "OutputDataGrid");
 
     select(0);
-    onDialog(f =>
+    PtyPair.OnDialog(f =>
     {
       Assert.Contains("TCP-Port: 31008", find(f, "OutputRichTextBox").Text);
       ((OutputChannelForm)f).getTCPParameter().port = 31010;
@@ -399,11 +379,11 @@ public class SplitterTests : IDisposable
     Assert.Equal("127.0.0.1:31010", grid().Rows[1]["Name"]);
 
     select(1);
-    onDialog(f => f.DialogResult = DialogResult.Cancel);
+    PtyPair.OnDialog(f => f.DialogResult = DialogResult.Cancel);
     click(m_Form, "RemoveButton");
     Assert.Equal(2, grid().Rows.Count);
     Assert.Equal(1, outputs.CurrentRowIndex);
-    onDialog(f => f.DialogResult = DialogResult.OK);
+    PtyPair.OnDialog(f => f.DialogResult = DialogResult.OK);
     click(m_Form, "RemoveButton");
     Assert.Equal(1, grid().Rows.Count);
     Assert.Equal("127.0.0.1:31009", grid().Rows[0]["Name"]);
