@@ -263,6 +263,7 @@ public class TermForm : Form
       // SaveMenuItem
       // 
       this.SaveMenuItem.Index = 0;
+      this.SaveMenuItem.Enabled = false;
       this.SaveMenuItem.Text = "Save";
       this.SaveMenuItem.Click += new EventHandler(this.SaveMenuItem_Click);
       // 

@@ -86,6 +86,14 @@ namespace GPS_Splitter
 			this.URLTextBox.Size = new System.Drawing.Size(136, 20);
 			this.URLTextBox.TabIndex = 7;
 			// 
+			// OkButton
+			// 
+			this.OkButton.Location = new System.Drawing.Point(40, 192);
+			// 
+			// CancelButton
+			// 
+			this.CancelButton.Location = new System.Drawing.Point(152, 192);
+			// 
 			// HTTPClientForm
 			// 
 			this.ClientSize = new System.Drawing.Size(304, 237);

@@ -57,6 +57,14 @@ namespace GPS_Splitter
 			this.ServerRootTextBox.Size = new System.Drawing.Size(136, 20);
 			this.ServerRootTextBox.TabIndex = 9;
 			// 
+			// OkButton
+			// 
+			this.OkButton.Location = new System.Drawing.Point(40, 232);
+			// 
+			// CancelButton
+			// 
+			this.CancelButton.Location = new System.Drawing.Point(152, 232);
+			// 
 			// HTTPServerForm
 			// 
 			this.ClientSize = new System.Drawing.Size(304, 277);

@@ -14,8 +14,8 @@ namespace GPS_Splitter
 		private System.Windows.Forms.TextBox IPAddressTextBox;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.TextBox PortnumberTextBox;
-		private System.Windows.Forms.Button OkButton;
-		private System.Windows.Forms.Button CancelButton;
+		protected System.Windows.Forms.Button OkButton;
+		protected System.Windows.Forms.Button CancelButton;
 		private System.Windows.Forms.ToolTip toolTip;
 		private System.ComponentModel.IContainer components;
 
@@ -116,7 +116,6 @@ namespace GPS_Splitter
 			// 
 			// OkButton
 			// 
-			this.OkButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
 			this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.OkButton.Location = new System.Drawing.Point(40, 112);
 			this.OkButton.Name = "OkButton";
@@ -126,7 +125,6 @@ namespace GPS_Splitter
 			// 
 			// CancelButton
 			// 
-			this.CancelButton.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
 			this.CancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.CancelButton.Location = new System.Drawing.Point(152, 112);
 			this.CancelButton.Name = "CancelButton";
