@@ -129,11 +129,13 @@ namespace Service
             	m_server.Start();
             	m_serverThread = new Thread(new ThreadStart(ServerThreadStart));
 				m_serverThread.Name = "TCPServer";
+				m_serverThread.IsBackground = true;
             	m_serverThread.Start();
             	// Start the Purging thread
             	m_purgingThread = new Thread(new ThreadStart(PurgingThreadStart));
             	m_purgingThread.Priority = ThreadPriority.Lowest;
             	m_purgingThread.Name = "PurgingTCPServer";
+            	m_purgingThread.IsBackground = true;
             	m_purgingThread.Start();
         	}
     	}
