@@ -356,26 +356,21 @@ public class SplitterTests : IDisposable
   [Fact]
   public void ModifyMovesTheRowToTheEndAndRemoveAsksFirst()
   {
-    // a grid that Mono shows empty keeps its first row current: start with a saved output
-    OutputChannel saved = new OutputChannel();
-    saved.m_Name = "127.0.0.1:31008";
-    saved.m_ChannelType = ChannelType.TCP;
-    saved.m_Parameter = Channel.Channel.getDefaultTCPParameter();
-    ((TCPParameter)saved.m_Parameter).port = 31008;
-    save(SplitterForm.DEFAULT_OUTPUTCHANNEL_FILE, new OutputChannel[] { saved });
     start();
+    addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31008, false);
     addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31009, false);
     DataGrid outputs = (DataGrid)find(m_Form, "OutputDataGrid");
 
-    select(0);
+    // a grid shown empty, then filled: the second row can be chosen
+    select(1);
     PtyPair.OnDialog(f =>
     {
-      Assert.Contains("TCP-Port: 31008", find(f, "OutputRichTextBox").Text);
+      Assert.Contains("TCP-Port: 31009", find(f, "OutputRichTextBox").Text);
       ((OutputChannelForm)f).getTCPParameter().port = 31010;
       f.DialogResult = DialogResult.OK;
     });
     click(m_Form, "ModifyButton");
-    Assert.Equal("127.0.0.1:31009", grid().Rows[0]["Name"]);
+    Assert.Equal("127.0.0.1:31008", grid().Rows[0]["Name"]);
     Assert.Equal("127.0.0.1:31010", grid().Rows[1]["Name"]);
 
     select(1);
@@ -386,6 +381,10 @@ public class SplitterTests : IDisposable
     PtyPair.OnDialog(f => f.DialogResult = DialogResult.OK);
     click(m_Form, "RemoveButton");
     Assert.Equal(1, grid().Rows.Count);
-    Assert.Equal("127.0.0.1:31009", grid().Rows[0]["Name"]);
+    Assert.Equal("127.0.0.1:31008", grid().Rows[0]["Name"]);
+
+    addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31011, false);
+    select(1);
+    Assert.Equal(1, outputs.CurrentRowIndex);
   }
 }

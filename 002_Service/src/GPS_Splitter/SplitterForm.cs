@@ -1241,7 +1241,10 @@ namespace GPS_Splitter
                     newRow["Name"] = oc.m_Name;
                     // The status text follows the channel's own flag as returned by the dialog.
                     newRow["Status"] = oc.m_bOnline ? SplitterForm.ONLINE:SplitterForm.OFFLINE;
+                    // Mono's DataGrid loses its current row when rows change while it is bound.
+                    OutputDataGrid.SetDataBinding(null, "");
                     this.OutputDataSet.Tables["OutputDataTable"].Rows.Add(newRow);
+                    OutputDataGrid.SetDataBinding(OutputDataSet, "OutputDataTable");
 
                     // add to hastable
                     m_OutputChannels.Add (oc.m_Name, oc);
@@ -1278,11 +1281,13 @@ namespace GPS_Splitter
                 // remove from hashtable
                 m_OutputChannels.Remove (cr["Name"]);
                 // remove from table
+                OutputDataGrid.SetDataBinding(null, "");
                 OutputDataSet.Tables["OutputDataTable"].Rows[currow].Delete ();
                 // Without AcceptChanges the deleted row would stay in Rows in the Deleted state.
                 // Later Rows[currow] lookups would then be shifted, and reading cr["Name"] from
                 // that row would fail.
                 OutputDataSet.Tables["OutputDataTable"].AcceptChanges();
+                OutputDataGrid.SetDataBinding(OutputDataSet, "OutputDataTable");
             }
         }
 
@@ -1308,6 +1313,7 @@ namespace GPS_Splitter
                 m_OutputChannels.Remove (cr["Name"]);
 
                 // remove from datagrid
+                OutputDataGrid.SetDataBinding(null, "");
                 OutputDataSet.Tables["OutputDataTable"].Rows[currow].Delete ();
                 // Same reason as in RemoveButton_Click. The replacement row is appended, so a
                 // modified channel moves to the last row of the grid.
@@ -1321,6 +1327,7 @@ namespace GPS_Splitter
                 newRow["Name"] = oc.m_Name;
                 newRow["Status"] = oc.m_bOnline ? SplitterForm.ONLINE:SplitterForm.OFFLINE;
                 this.OutputDataSet.Tables["OutputDataTable"].Rows.Add(newRow);
+                OutputDataGrid.SetDataBinding(OutputDataSet, "OutputDataTable");
 
                 // add to hastable
                 m_OutputChannels.Add (oc.m_Name, oc);
