@@ -131,7 +131,9 @@ public class TermForm : Form
 	{ 
 		if(disposing)
 		{
-			// The port is closed before the form's components are disposed.
+			// The sending thread is stopped and the port closed before the form's components are
+			// disposed.
+			m_bStopSending = true;
 			BaseTerm.term.Close();
 			
 			if(components != null)

@@ -112,7 +112,19 @@ public class SimulatorTests
 
       ((Button)find(BaseTerm.frm, "buttonClr")).PerformClick();
       Assert.Equal("", text.Text);
-      BaseTerm.frm.Dispose();
+
+      // closing the window while online stops the sending thread, which must not write to the
+      // closed form
+      online.PerformClick();
+      Assert.True(PtyPair.Until(() => text.Text.Length > 0, 3000));
+      StringWriter console = new StringWriter();
+      TextWriter stdout = Console.Out;
+      Console.SetOut(console);
+      BaseTerm.frm.Close();
+      Assert.False(BaseTerm.term.Online);
+      bool ended = PtyPair.Until(() => console.ToString().Contains("The end of the stream"), 2500);
+      Console.SetOut(stdout);
+      Assert.True(ended);
     }
   }
 }

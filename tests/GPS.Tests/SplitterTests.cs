@@ -264,6 +264,13 @@ public class SplitterTests : IDisposable
     Assert.Contains("127.0.0.1:31006", grid().Select("Status = 'Offline'")[0]["Name"] + "" + grid().Select("Status = 'Offline'")[1]["Name"]);
     // outputs that came back have no live sender: a line must pass them over
     m_Form.splitter_inputDataEvent("$GPRMC,x");
+
+    // a saved COM input was never started, and stopping it only closes it
+    ((ComboBox)find(m_Form, "InputComboBox")).SelectedIndex = (int)ChannelType.COMPort;
+    m_Form.Close();
+    start();
+    Assert.Equal("COM Port", find(m_Form, "InputComboBox").Text);
+    Assert.Contains(">>>> OFFLINE", monitor());
   }
 
   [Fact]

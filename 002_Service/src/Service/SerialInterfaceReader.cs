@@ -72,12 +72,13 @@ namespace Service
 			return 0;
 		}
 		/// <summary>
-		/// The port is closed first; the thread is aborted only if it is still alive afterwards.
+		/// The port is closed first; the thread is aborted only if one was started and is still
+		/// alive afterwards.
 		/// </summary>
 		public long stop()
 		{
 			close();
-			if (m_ReceiveThread.IsAlive)
+			if (m_ReceiveThread != null && m_ReceiveThread.IsAlive)
     			 m_ReceiveThread.Abort();
 		m_ReceiveThread = null;
 			return 0;
