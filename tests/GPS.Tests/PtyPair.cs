@@ -76,22 +76,24 @@ public class PtyPair : IDisposable
   }
 
   /// <summary>
-  /// Answers the next modal dialog that opens, as a user would.
+  /// Answers the next modal dialog that opens, the one on top, as a user would.
   /// </summary>
-  public static void OnDialog(Action<Form> answer)
+  public static System.Windows.Forms.Timer OnDialog(Action<Form> answer)
   {
     System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
     timer.Interval = 100;
     timer.Tick += (s, e) =>
     {
+      Form top = null;
       foreach (Form f in Application.OpenForms)
         if (f.Modal && f.Visible)
-        {
-          timer.Stop();
-          answer(f);
-          return;
-        }
+          top = f;
+      if (top == null)
+        return;
+      timer.Stop();
+      answer(top);
     };
     timer.Start();
+    return timer;
   }
 }

@@ -28,7 +28,7 @@ public class SplitterTests : IDisposable
 
   public void Dispose()
   {
-    if (m_Form != null && find(m_Form, "StatusButton").Tag.ToString() == "1")
+    if (m_Form != null && !m_Form.IsDisposed && find(m_Form, "StatusButton").Tag.ToString() == "1")
       click(m_Form, "StatusButton");
     if (m_Form != null)
       m_Form.Dispose();
@@ -190,6 +190,27 @@ public class SplitterTests : IDisposable
       Assert.Contains(">HTTPServer< received: $GPRMC,get" + round, monitor());
       click(m_Form, "StatusButton");
     }
+
+    // an address that is not a literal IP is shown, and the input stays offline
+    input.SelectedIndex = (int)ChannelType.TCP;
+    PtyPair.OnDialog(f => { ((TCPSocketForm)f).setIP("localhost"); f.DialogResult = DialogResult.OK; });
+    click(m_Form, "SettingsButton");
+    click(m_Form, "StatusButton");
+    Assert.Equal("0", find(m_Form, "StatusButton").Tag.ToString());
+    Assert.True(input.Enabled);
+
+    // a server stopped and started again listens again
+    TCPServer server = new TCPServer(IPAddress.Loopback, 31013);
+    string lines = "";
+    server.inputDataEvent += line => lines += line;
+    server.start();
+    server.stop();
+    server.start();
+    TcpClient again = new TcpClient("127.0.0.1", 31013);
+    again.GetStream().Write(Encoding.ASCII.GetBytes("$GPRMC,again\r\n"), 0, 14);
+    Assert.True(PtyPair.Until(() => lines.Contains("$GPRMC,again"), 3000));
+    again.Close();
+    server.stop();
   }
 
   [Fact]
@@ -271,6 +292,15 @@ public class SplitterTests : IDisposable
     start();
     Assert.Equal("COM Port", find(m_Form, "InputComboBox").Text);
     Assert.Contains(">>>> OFFLINE", monitor());
+
+    // settings that cannot be read are written anew on close
+    m_Form.Close();
+    File.WriteAllText(SplitterForm.DEFAULT_INPUTCHANNEL_FILE, "not xml");
+    start();
+    m_Form.Close();
+    Stream saved = File.OpenRead(SplitterForm.DEFAULT_INPUTCHANNEL_FILE);
+    Assert.NotNull(SplitterForm.loadFromXML(saved, typeof(InputChannel)));
+    saved.Close();
   }
 
   [Fact]
@@ -319,7 +349,14 @@ public class SplitterTests : IDisposable
         byte[] buffer = new byte[64];
         Assert.Equal("$GPRMC,out\n", Encoding.ASCII.GetString(buffer, 0, client.Receive(buffer)));
         Assert.Equal("mc:$GPRMC,out|http:$GPRMC,out|", received.Replace("http:$GPRMC,out|mc:$GPRMC,out|", "mc:$GPRMC,out|http:$GPRMC,out|"));
+
         client.Close();
+
+        // the TCP output is set offline, and removing it stops it once more
+        select(2);
+        PtyPair.OnDialog(f => { click(f, "StatusButton"); f.DialogResult = DialogResult.OK; });
+        click(m_Form, "ModifyButton");
+        Assert.Equal("Offline", grid().Rows[4]["Status"]);
       }
       finally
       {
@@ -337,10 +374,38 @@ public class SplitterTests : IDisposable
   }
 
   [Fact]
-  public void UnavailablePortListsOfflineAndADuplicateNameIsRefused()
+  public void OutputsThatCannotStartStayOfflineAndADuplicateNameIsRefused()
   {
     start();
     string state = null;
+    string errors = "";
+    PtyPair.OnDialog(f =>
+    {
+      OutputChannelForm ocf = (OutputChannelForm)f;
+      ComboBox type = (ComboBox)find(ocf, "OutputComboBox");
+      // an address that is not a literal IP is shown; no server listens on 31014
+      type.SelectedIndex = (int)ChannelType.TCP;
+      ocf.getTCPParameter().ip = "localhost";
+      PtyPair.OnDialog(box => { errors += box.Text + "|"; box.DialogResult = DialogResult.OK; });
+      click(ocf, "StatusButton");
+      ocf.getTCPParameter().ip = "127.0.0.1";
+      ocf.getTCPParameter().port = 31014;
+      click(ocf, "StatusButton");
+      state = find(ocf, "StatusButton").Text;
+      // the same for a multicast group, and for an adapter this host does not have
+      type.SelectedIndex = (int)ChannelType.Multicast;
+      ocf.getMulticastParameter().adapter = "localhost";
+      PtyPair.OnDialog(box => { errors += box.Text + "|"; box.DialogResult = DialogResult.OK; });
+      click(ocf, "StatusButton");
+      ocf.getMulticastParameter().adapter = "10.255.255.1";
+      click(ocf, "StatusButton");
+      state += find(ocf, "StatusButton").Text;
+      f.DialogResult = DialogResult.Cancel;
+    });
+    click(m_Form, "AddButton");
+    Assert.Equal("Error creating OutputChannel|Error creating OutputChannel|", errors);
+    Assert.Equal("OfflineOffline", state);
+
     addOutput(ChannelType.COMPort, ocf =>
     {
       ocf.getCOMParameter().port = "/nonexistent/tty";
@@ -364,6 +429,11 @@ public class SplitterTests : IDisposable
   public void ModifyMovesTheRowToTheEndAndRemoveAsksFirst()
   {
     start();
+    // with no row, Remove and Modify do nothing
+    System.Windows.Forms.Timer pending = PtyPair.OnDialog(f => f.DialogResult = DialogResult.OK);
+    click(m_Form, "RemoveButton");
+    pending.Stop();
+    click(m_Form, "ModifyButton");
     addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31008, false);
     addOutput(ChannelType.TCP, ocf => ocf.getTCPParameter().port = 31009, false);
     DataGrid outputs = (DataGrid)find(m_Form, "OutputDataGrid");
@@ -378,6 +448,20 @@ public class SplitterTests : IDisposable
     });
     click(m_Form, "ModifyButton");
     Assert.Equal("127.0.0.1:31008", grid().Rows[0]["Name"]);
+    Assert.Equal("127.0.0.1:31010", grid().Rows[1]["Name"]);
+
+    // a new name that another channel has is refused, and both rows stay
+    string message = null;
+    select(1);
+    PtyPair.OnDialog(f =>
+    {
+      ((OutputChannelForm)f).getTCPParameter().port = 31008;
+      PtyPair.OnDialog(box => { message = box.Text; box.DialogResult = DialogResult.OK; });
+      f.DialogResult = DialogResult.OK;
+    });
+    click(m_Form, "ModifyButton");
+    Assert.Equal("Error", message);
+    Assert.Equal(2, grid().Rows.Count);
     Assert.Equal("127.0.0.1:31010", grid().Rows[1]["Name"]);
 
     select(1);

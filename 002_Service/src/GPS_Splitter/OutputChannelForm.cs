@@ -383,6 +383,7 @@ namespace GPS_Splitter
 						m_TCPClientParameter.ip = form.getIP();
 						m_TCPClientParameter.port = form.getPort();
 					}
+					form.Dispose();
 				}
 				break;
 
@@ -400,6 +401,7 @@ namespace GPS_Splitter
 						m_MulticastSenderParameter.adapter = form.getAdapter();
 						m_MulticastSenderParameter.TTL = form.getTTL();
 					}
+					form.Dispose();
 				}
 				break;
 
@@ -417,6 +419,7 @@ namespace GPS_Splitter
 						m_HTTPClientParameter.postparameter = form.getPostParameter();
 						m_HTTPClientParameter.url = form.getURL();
 					}
+					form.Dispose();
 				}
 				break;
 
@@ -655,15 +658,29 @@ namespace GPS_Splitter
 			}
 			else
 			{
-				// IPAddress.Parse throws FormatException for an address string it cannot read, and
-				// nothing in this method catches it. A host name is not resolved here.
-				IPAddress address = IPAddress.Parse(m_TCPClientParameter.ip);
+				// IPAddress.Parse throws FormatException for an address string it cannot read. The
+				// user then sees a message box and the output stays offline. A host name is not
+				// resolved here.
+				IPAddress address;
+				try
+				{
+					address = IPAddress.Parse(m_TCPClientParameter.ip);
+				}
+				catch (FormatException ee)
+				{
+					this.showMessageBox(ee.Message);
+					return;
+				}
 				// Each start creates a new client from the current parameters, so edits made in
 				// the settings dialog take effect.
 				m_TCPClient = new Service.TCPClient(address,m_TCPClientParameter.port);
 				m_TCPClient.start();
 				Console.WriteLine("TCP/IP Client startet");					
-				setOnlineStatus();
+				// As for COM, the status follows isRunning, so a refused connection stays offline.
+				if (m_TCPClient.isRunning())
+				{
+					setOnlineStatus();
+				}
 			}
 		}
 
@@ -676,16 +693,28 @@ namespace GPS_Splitter
 			}
 			else
 			{
-				IPAddress address = IPAddress.Parse(m_MulticastSenderParameter.ip);
+				IPAddress address, adapter;
 				// The adapter is also parsed as an IP address; it selects the local interface used
-				// for sending.
-				IPAddress adapter = IPAddress.Parse(m_MulticastSenderParameter.adapter);
+				// for sending. An address that cannot be read is shown as for TCP.
+				try
+				{
+					address = IPAddress.Parse(m_MulticastSenderParameter.ip);
+					adapter = IPAddress.Parse(m_MulticastSenderParameter.adapter);
+				}
+				catch (FormatException ee)
+				{
+					this.showMessageBox(ee.Message);
+					return;
+				}
 				m_MulticastSender = new Service.MulticastSender(address, m_MulticastSenderParameter.port, adapter);
 				// The TTL is set before start so that the first packets already use it.
 				m_MulticastSender.setTTL(m_MulticastSenderParameter.TTL);
 				m_MulticastSender.start();
 				Console.WriteLine("MulticastSender startet");					
-				setOnlineStatus();
+				if (m_MulticastSender.isRunning())
+				{
+					setOnlineStatus();
+				}
 			}
 		}
 

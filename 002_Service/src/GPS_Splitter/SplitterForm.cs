@@ -835,7 +835,9 @@ namespace GPS_Splitter
                           myAssembly.GetManifestResourceStream("GPS_Splitter.user_online.gif");
             StatusPictureBox.Image = Image.FromStream(myStream);
 
-            this.Text = "GPS-Splitter Online: " + m_CommTerm.settings.port;
+            // The COM input shows its port, the others the input type.
+            this.Text = "GPS-Splitter Online: " +
+                (InputComboBox.SelectedIndex == 0 ? m_CommTerm.settings.port : InputComboBox.Text);
         }
 
         private void buttonStatus_Click(object sender, System.EventArgs e)
@@ -876,6 +878,7 @@ namespace GPS_Splitter
                         m_TCPServerParameter.ip = tcpsocketform.getIP();
                         m_TCPServerParameter.port = tcpsocketform.getPort();
                     }
+                    tcpsocketform.Dispose();
                     break;
                 case 4:
                     BroadcastSocketForm broadcastform = new BroadcastSocketForm ();
@@ -890,6 +893,7 @@ namespace GPS_Splitter
                         m_MulticastReceiverParameter.adapter = broadcastform.getAdapter();
                         m_MulticastReceiverParameter.TTL = broadcastform.getTTL();
                     }
+                    broadcastform.Dispose();
                     break;
                 case 2:
                     HTTPServerForm httpserverform = new HTTPServerForm ();
@@ -906,6 +910,7 @@ namespace GPS_Splitter
                         m_HTTPServerParameter.url = httpserverform.getURL();
                         m_HTTPServerParameter.serverroot = httpserverform.getServerRoot();
                     }
+                    httpserverform.Dispose();
                     break;
                 case 1:
                     // file dialog
@@ -1003,8 +1008,15 @@ namespace GPS_Splitter
                 // after reception of a NMEA Message
                 // 1) look for matching Output Channel objects (  $GPRMC)
                 // 2) send input to output
-                System.Net.IPAddress addr = 
-                    System.Net.IPAddress.Parse (m_TCPServerParameter.ip);
+                System.Net.IPAddress addr;
+                // An address that cannot be read is shown in the monitor, and the input stays
+                // offline.
+                try {
+                    addr = System.Net.IPAddress.Parse (m_TCPServerParameter.ip);
+                } catch (FormatException fe) {
+                    ShowMsg (">>>> " + fe.Message);
+                    return;
+                }
                 // Each switch to online creates a new server from the current parameters. Edits
                 // made in the settings dialog while offline take effect on the next start.
                 m_TCPServer = new TCPServer(addr,m_TCPServerParameter.port);
@@ -1044,11 +1056,16 @@ namespace GPS_Splitter
                 // after reception of a NMEA Message
                 // 1) look for matching Output Channel objects (  $GPRMC)
                 // 2) send input to output
-                System.Net.IPAddress addr = 
-                    System.Net.IPAddress.Parse (m_MulticastReceiverParameter.ip);
-                // The adapter setting must also be a literal IP address.
-                System.Net.IPAddress iface = 
-                    System.Net.IPAddress.Parse (m_MulticastReceiverParameter.adapter);
+                System.Net.IPAddress addr, iface;
+                // The adapter setting must also be a literal IP address. Either one that cannot be
+                // read is shown as for TCP.
+                try {
+                    addr = System.Net.IPAddress.Parse (m_MulticastReceiverParameter.ip);
+                    iface = System.Net.IPAddress.Parse (m_MulticastReceiverParameter.adapter);
+                } catch (FormatException fe) {
+                    ShowMsg (">>>> " + fe.Message);
+                    return;
+                }
                 m_MulticastReceiver = new MulticastReceiver (addr,m_MulticastReceiverParameter.port, iface);
                 m_MulticastReceiver.setTTL (m_MulticastReceiverParameter.TTL);
                 m_MulticastReceiver.inputDataEvent += new inputDataHandler(multicastreceiver_inputDataEvent);
@@ -1254,6 +1271,9 @@ namespace GPS_Splitter
 
         private void RemoveButton_Click(object sender, System.EventArgs e)
         {
+            // With no row there is nothing to remove.
+            if (OutputDataSet.Tables["OutputDataTable"].Rows.Count == 0)
+                return;
             String sMessageBoxText = "Do you really want to delete the output channel?";
             String sCaption = "Question";
             MessageBoxButtons btnMessageBox1 = MessageBoxButtons.OKCancel;
@@ -1293,7 +1313,9 @@ namespace GPS_Splitter
 
         private void ModifyButton_Click(object sender, System.EventArgs e)
         {
-            // modify only current row
+            // modify only current row, if there is one
+            if (OutputDataSet.Tables["OutputDataTable"].Rows.Count == 0)
+                return;
             int currow = OutputDataGrid.CurrentRowIndex;
 
             // get current dataset row
@@ -1307,6 +1329,14 @@ namespace GPS_Splitter
             // The dialog starts from the current channel. The old entry is replaced only on OK.
             ocf.setChannel (oc);
             if (ocf.ShowDialog () == DialogResult.OK) {
+                // A new name that another channel already has is refused, as in AddButton_Click,
+                // before the old row is touched.
+                string name = ocf.getOutputChannel().m_Name;
+                if (name != cr["Name"].ToString() && m_OutputChannels.ContainsKey (name)) {
+                    MessageBox.Show(this, "Duplicate object: The specified resource is not available",
+                        "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
                 // replace current row with new values
 
                 // remove from hashtable
@@ -1354,8 +1384,12 @@ namespace GPS_Splitter
                 if (inputChannel.Exists) 
                 {
                     Stream s = inputChannel.OpenRead ();
-                    m_InputChannel = (InputChannel)loadFromXML (s, typeof(InputChannel));
+                    InputChannel loaded = (InputChannel)loadFromXML (s, typeof(InputChannel));
                     s.Close ();
+                    // An unreadable file keeps the defaults, so closing still writes the settings.
+                    if (loaded == null)
+                        return;
+                    m_InputChannel = loaded;
 
                     // once read always off
                     m_InputChannel.m_bOnline = false;
@@ -1431,6 +1465,8 @@ namespace GPS_Splitter
                     
                     // load array from xml
                     OutputChannel[] channels = (OutputChannel[])loadFromXML(s, typeof(OutputChannel[]));
+                    // Closed at once, so a file that cannot be read is not left open.
+                    s.Close();
 
                     for (int i=0;i<channels.Length;i++) {
                         // disable thread start
@@ -1448,8 +1484,6 @@ namespace GPS_Splitter
                         m_OutputChannels.Add (channels[i].m_Name, channels[i]);
                         
                     }
-
-                    s.Close();
                 }
             } catch (Exception ex) {
                 Console.WriteLine (ex.Message);

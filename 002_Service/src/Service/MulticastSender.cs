@@ -77,6 +77,7 @@ namespace Service
         }
         catch (Exception e)
         {
+            close();
             mcastSocket = null;
             System.Console.WriteLine("\n"+e.ToString());
         }

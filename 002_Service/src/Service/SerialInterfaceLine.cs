@@ -97,6 +97,7 @@ namespace Service
 				// values apply at the next open().
 				m_Settings = settingsForm.getSettings();
 			}
+			settingsForm.Dispose();
 		
 		}
 		

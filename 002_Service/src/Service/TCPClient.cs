@@ -60,6 +60,7 @@ namespace Service
         	}
         	catch(Exception)
         	{
+        	    close();
         	    m_ClientSocket = null;
         	}
     	}
@@ -77,9 +78,17 @@ namespace Service
     	{
 			if (m_ClientSocket != null) 
 			{
-			 // close our socket connection
-			 m_ClientSocket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+			 // close our socket connection; a connection the peer has already reset cannot be
+			 // shut down, but is still closed, and only once
+			 try
+			 {
+			  m_ClientSocket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+			 }
+			 catch (SocketException)
+			 {
+			 }
 			 m_ClientSocket.Close();
+			 m_ClientSocket = null;
 			}
 		}
 		// interface for NewOutputChannel

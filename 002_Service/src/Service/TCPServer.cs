@@ -125,6 +125,9 @@ namespace Service
         	{
             	// Allocate the ArrayList object 
             	m_socketListenersList = new ArrayList();
+            	// A server stopped before runs again
+            	m_stopServer = false;
+            	m_stopPurging = false;
             	// Start the Server Thread
             	m_server.Start();
             	m_serverThread = new Thread(new ThreadStart(ServerThreadStart));
@@ -164,7 +167,7 @@ namespace Service
             if (m_purgingThread.IsAlive)
     			m_purgingThread.Abort();
 				m_purgingThread = null;
-            m_server = null;
+            // The listener is kept: Stop frees the port, and the next start() listens again.
             StopAllSocketListers();
         }
     	}
