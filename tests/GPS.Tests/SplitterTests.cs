@@ -198,6 +198,14 @@ public class SplitterTests : IDisposable
     click(m_Form, "StatusButton");
     Assert.Equal("0", find(m_Form, "StatusButton").Tag.ToString());
     Assert.True(input.Enabled);
+    // and so is a port that another program listens on
+    TcpListener busy = new TcpListener(IPAddress.Loopback, 31015);
+    busy.Start();
+    PtyPair.OnDialog(f => { ((TCPSocketForm)f).setIP("127.0.0.1"); ((TCPSocketForm)f).setPort(31015); f.DialogResult = DialogResult.OK; });
+    click(m_Form, "SettingsButton");
+    click(m_Form, "StatusButton");
+    busy.Stop();
+    Assert.Equal("0", find(m_Form, "StatusButton").Tag.ToString());
 
     // a server stopped and started again listens again
     TCPServer server = new TCPServer(IPAddress.Loopback, 31013);

@@ -1021,7 +1021,14 @@ namespace GPS_Splitter
                 // made in the settings dialog while offline take effect on the next start.
                 m_TCPServer = new TCPServer(addr,m_TCPServerParameter.port);
                 m_TCPServer.inputDataEvent += new inputDataHandler(tcpserver_inputDataEvent);
-                m_TCPServer.start();
+                // A port that is already in use is shown as well. SocketException and
+                // HttpListenerException are both Win32Exceptions.
+                try {
+                    m_TCPServer.start();
+                } catch (Win32Exception we) {
+                    ShowMsg (">>>> " + we.Message);
+                    return;
+                }
                 Console.WriteLine ("TCP/IP Server startet");
                 
                 setOnlineStatus();
@@ -1069,7 +1076,12 @@ namespace GPS_Splitter
                 m_MulticastReceiver = new MulticastReceiver (addr,m_MulticastReceiverParameter.port, iface);
                 m_MulticastReceiver.setTTL (m_MulticastReceiverParameter.TTL);
                 m_MulticastReceiver.inputDataEvent += new inputDataHandler(multicastreceiver_inputDataEvent);
-                m_MulticastReceiver.start();
+                try {
+                    m_MulticastReceiver.start();
+                } catch (Win32Exception we) {
+                    ShowMsg (">>>> " + we.Message);
+                    return;
+                }
                 Console.WriteLine ("MulticastReceiver startet");
                 
                 setOnlineStatus();
@@ -1102,7 +1114,12 @@ namespace GPS_Splitter
             {
                 m_HTTPServer = new HTTPServer(m_HTTPServerParameter.ip,m_HTTPServerParameter.port, m_HTTPServerParameter.serverroot);
                 m_HTTPServer.inputDataEvent += new inputDataHandler(httpserver_inputDataEvent);
-                m_HTTPServer.start();
+                try {
+                    m_HTTPServer.start();
+                } catch (Win32Exception we) {
+                    ShowMsg (">>>> " + we.Message);
+                    return;
+                }
                 Console.WriteLine ("HTTPServer startet");
                 
                 setOnlineStatus();
