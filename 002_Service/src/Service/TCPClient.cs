@@ -61,7 +61,6 @@ namespace Service
         	catch(Exception)
         	{
         	    close();
-        	    m_ClientSocket = null;
         	}
     	}
     	/// <summary>
