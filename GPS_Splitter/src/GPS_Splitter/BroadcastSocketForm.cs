@@ -90,9 +90,9 @@ namespace GPS_Splitter
 			return LocalIPTextBox.Text;
 		}
 		//TimeToLive
-		public void setTTL(int port)
+		public void setTTL(int ttl)
 		{
-				TTLTextBox.Text   = Convert.ToString(port);
+				TTLTextBox.Text   = Convert.ToString(ttl);
 		}
 		/// <summary>
 		/// The box accepts at most 3 characters, so the value stays below 1000. Text that is not a

@@ -807,9 +807,9 @@ namespace GPS_Splitter
 		/// </summary>
 		private void showMessageBox(string message)
 		{
-			string messageBoxText = "Error creating OutputChannel"; 
+			string caption = "Error creating OutputChannel"; 
 			MessageBoxButtons button = MessageBoxButtons.OK; 
-			MessageBox.Show(this,message, messageBoxText, button, MessageBoxIcon.Error);
+			MessageBox.Show(this,message, caption, button, MessageBoxIcon.Error);
 		}
 	}
 }

@@ -77,19 +77,19 @@ namespace Service
    		{
        		IPHostEntry hostInfo = Dns.Resolve("localhost");
        		// Get the addresses
-       		IPAddress[] aliases = hostInfo.AddressList;
+       		IPAddress[] addresses = hostInfo.AddressList;
        		// Get the alternate names which point to this host
-       		String[] names = hostInfo.Aliases;
+       		String[] aliases = hostInfo.Aliases;
        		// Write the host name (cannonical name of the host)
        		Console.WriteLine("Host name : " + hostInfo.HostName);
        		// Write the aliases
        		Console.WriteLine("\nAliases : ");
-       		for(int index=0; index < names.Length; index++)
-           		Console.WriteLine(names[index]);
-       		// Write IP addresses for this host
-       		Console.WriteLine("\nIP Address list :");
        		for(int index=0; index < aliases.Length; index++)
            		Console.WriteLine(aliases[index]);
+       		// Write IP addresses for this host
+       		Console.WriteLine("\nIP Address list :");
+       		for(int index=0; index < addresses.Length; index++)
+           		Console.WriteLine(addresses[index]);
    		}	
 
     	/// <summary>
@@ -168,13 +168,13 @@ namespace Service
     			m_purgingThread.Abort();
 				m_purgingThread = null;
             // The listener is kept: Stop frees the port, and the next start() listens again.
-            StopAllSocketListers();
+            StopAllSocketListeners();
         }
     	}
     	/// <summary>
     	/// Needs the list created by StartServer and clears it to null afterwards.
     	/// </summary>
-    	private void StopAllSocketListers()
+    	private void StopAllSocketListeners()
     	{
         	for(int index=0; index < m_socketListenersList.Count; index++)
            		((TCPSocketListener)(m_socketListenersList[index])).StopSocketListener();
