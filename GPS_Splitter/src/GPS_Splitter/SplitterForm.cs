@@ -162,7 +162,7 @@ namespace GPS_Splitter
 
             // The items above must stay in the numeric order of ChannelType. The selected index is
             // cast to ChannelType when saving and cast back when loading, and every switch on
-            // SelectedIndex assumes 0 COM, 1 File, 2 HTTP, 3 TCP, 4 Multicast.
+            // SelectedIndex compares it with the ChannelType values.
             InputComboBox.SelectedIndex = (int)Channel.Channel.getDefaultChannelType();
 
             // tcp
@@ -837,7 +837,7 @@ namespace GPS_Splitter
 
             // The COM input shows its port, the others the input type.
             this.Text = "GPS-Splitter Online: " +
-                (InputComboBox.SelectedIndex == 0 ? m_CommTerm.settings.port : InputComboBox.Text);
+                (InputComboBox.SelectedIndex == (int) ChannelType.COMPort ? m_CommTerm.settings.port : InputComboBox.Text);
         }
 
         private void buttonStatus_Click(object sender, System.EventArgs e)
@@ -865,11 +865,11 @@ namespace GPS_Splitter
         private void SettingsButton_Click(object sender, System.EventArgs e)
         {
             switch (InputComboBox.SelectedIndex) {
-                case 0:
+                case (int) ChannelType.COMPort:
                     m_CommTerm.showSettingsDialog ();
                     textBoxR.Focus();
                     break;
-                case 3:
+                case (int) ChannelType.TCP:
                     TCPSocketForm tcpsocketform = new TCPSocketForm ();
                     tcpsocketform.setIP (m_TCPServerParameter.ip);
                     tcpsocketform.setPort (m_TCPServerParameter.port);
@@ -880,7 +880,7 @@ namespace GPS_Splitter
                     }
                     tcpsocketform.Dispose();
                     break;
-                case 4:
+                case (int) ChannelType.Multicast:
                     BroadcastSocketForm broadcastform = new BroadcastSocketForm ();
                     broadcastform.setIP (m_MulticastReceiverParameter.ip);
                     broadcastform.setPort (m_MulticastReceiverParameter.port);
@@ -895,7 +895,7 @@ namespace GPS_Splitter
                     }
                     broadcastform.Dispose();
                     break;
-                case 2:
+                case (int) ChannelType.HTTP:
                     HTTPServerForm httpserverform = new HTTPServerForm ();
                     httpserverform.setIP (m_HTTPServerParameter.ip);
                     httpserverform.setPort (m_HTTPServerParameter.port);                    
@@ -912,7 +912,7 @@ namespace GPS_Splitter
                     }
                     httpserverform.Dispose();
                     break;
-                case 1:
+                case (int) ChannelType.File:
                     // file dialog
                     // select a file to read from
                     OpenFileDialog of = new OpenFileDialog ();
@@ -1175,19 +1175,19 @@ namespace GPS_Splitter
             bool bOnline = !(StatusButton.Tag.ToString() == "1");
 
             switch (InputComboBox.SelectedIndex) {
-                case 0: // coms
+                case (int) ChannelType.COMPort:
                     changeCOMStatus (bOnline);
                     break;
-                case 3: // tcp
+                case (int) ChannelType.TCP:
                     changeTCPStatus (bOnline);
                     break;
-                case 4: // broadcast
+                case (int) ChannelType.Multicast:
                     changeMulticastStatus (bOnline);
                     break;
-                case 2: // http
+                case (int) ChannelType.HTTP:
                     changeHTTPStatus (bOnline);
                     break;
-                case 1: // file
+                case (int) ChannelType.File:
                     changeFileStatus (bOnline);
                     break;
             }
@@ -1216,29 +1216,28 @@ namespace GPS_Splitter
             
             // show input parameters
             switch (InputComboBox.SelectedIndex) {
-                // Case values follow the combo item order, not the ChannelType names.
-                case 0: // coms
+                case (int) ChannelType.COMPort:
                     InputRichTextBox.AppendText ("Port: "+m_CommTerm.settings.port+"\n");
                     InputRichTextBox.AppendText ("Baud: "+m_CommTerm.settings.baudRate+"\n");
                     break;
-                case 3: // tcp
+                case (int) ChannelType.TCP:
                     InputRichTextBox.AppendText ("TCP-Address: "+m_TCPServerParameter.ip+"\n");
                     InputRichTextBox.AppendText ("TCP-Port: "+m_TCPServerParameter.port+"\n");
                     break;
-                case 4: // broadcast
+                case (int) ChannelType.Multicast:
                     InputRichTextBox.AppendText ("Address: "+m_MulticastReceiverParameter.ip+"\n");
                     InputRichTextBox.AppendText ("Port: "+m_MulticastReceiverParameter.port+"\n");
                     InputRichTextBox.AppendText ("Adapter: "+m_MulticastReceiverParameter.adapter+"\n");
                     InputRichTextBox.AppendText ("Time-To-Live: "+m_MulticastReceiverParameter.TTL+"\n");
                     break;
-                case 2: // http
+                case (int) ChannelType.HTTP:
                     InputRichTextBox.AppendText ("Address: "+m_HTTPServerParameter.ip+"\n");
                     InputRichTextBox.AppendText ("Port: "+m_HTTPServerParameter.port+"\n");
                     InputRichTextBox.AppendText ("POST-Parameter: "+m_HTTPServerParameter.postparameter+"\n");
                     InputRichTextBox.AppendText ("URL: "+m_HTTPServerParameter.url+"\n");
                     InputRichTextBox.AppendText ("Serverroot: "+m_HTTPServerParameter.serverroot+"\n");
                     break;
-                case 1: // file
+                case (int) ChannelType.File:
                     InputRichTextBox.AppendText ("Filename: "+m_InputFileParameter.filename);
                     break;
             }

@@ -19,7 +19,7 @@ namespace Service
         /// </summary>
         public bool showAsHex = false;
         public bool breakLineOnChar = false;
-		public CommBase.ASCII lineBreakChar = (CommBase.ASCII)0;
+		public CommBase.ASCII lineBreakChar = CommBase.ASCII.NULL;
 		public int charsInLine = 0;
 			
 		//constructor
