@@ -43,8 +43,7 @@ namespace Service
 		/// </summary>
 		public int send(string message)
 		{
-			int iResult = message.IndexOf("\r\n");
-			if(iResult < 0)
+			if(message.IndexOf("\r\n") < 0)
 			{
 				message += "\r\n";
 			}

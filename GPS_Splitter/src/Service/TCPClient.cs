@@ -69,9 +69,8 @@ namespace Service
     	/// </summary>
     	public int receive(ref byte[] bytes)
     	{
-    	    int retval = m_ClientSocket.Receive(
+    	    return m_ClientSocket.Receive(
     	        bytes, 0, m_ClientSocket.Available,SocketFlags.None);
-    	    return retval;
     	}
     	public void close()
     	{
@@ -117,8 +116,7 @@ namespace Service
 				message += "\n";
 			}
 			byte[] temp = System.Text.Encoding.ASCII.GetBytes(message);
-    		int iResult = m_ClientSocket.Send(temp,0,temp.Length,SocketFlags.None);
-    	    return iResult;
+    		return m_ClientSocket.Send(temp,0,temp.Length,SocketFlags.None);
 		}
 		public bool isRunning( )
 		{
