@@ -981,6 +981,22 @@ namespace GPS_Splitter
         }
 
         /// <summary>
+        /// Starts a network input. A start that fails, such as on a port already in use, is shown
+        /// in the monitor and returns false. SocketException and HttpListenerException are both
+        /// Win32Exceptions.
+        /// </summary>
+        private bool startInput (INewInputChannel input)
+        {
+            try {
+                input.start();
+                return true;
+            } catch (Win32Exception we) {
+                ShowMsg (">>>> " + we.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// change online/offline status of TCP-Server
         /// </summary>
         /// <param name="bOnline">true if splitter should be up and running,
@@ -1021,14 +1037,9 @@ namespace GPS_Splitter
                 // made in the settings dialog while offline take effect on the next start.
                 m_TCPServer = new TCPServer(addr,m_TCPServerParameter.port);
                 m_TCPServer.inputDataEvent += new inputDataHandler(tcpserver_inputDataEvent);
-                // A port that is already in use is shown as well. SocketException and
-                // HttpListenerException are both Win32Exceptions.
-                try {
-                    m_TCPServer.start();
-                } catch (Win32Exception we) {
-                    ShowMsg (">>>> " + we.Message);
+                // A port that is already in use is shown as well.
+                if (!startInput (m_TCPServer))
                     return;
-                }
                 Console.WriteLine ("TCP/IP Server startet");
                 
                 setOnlineStatus();
@@ -1076,12 +1087,8 @@ namespace GPS_Splitter
                 m_MulticastReceiver = new MulticastReceiver (addr,m_MulticastReceiverParameter.port, iface);
                 m_MulticastReceiver.setTTL (m_MulticastReceiverParameter.TTL);
                 m_MulticastReceiver.inputDataEvent += new inputDataHandler(multicastreceiver_inputDataEvent);
-                try {
-                    m_MulticastReceiver.start();
-                } catch (Win32Exception we) {
-                    ShowMsg (">>>> " + we.Message);
+                if (!startInput (m_MulticastReceiver))
                     return;
-                }
                 Console.WriteLine ("MulticastReceiver startet");
                 
                 setOnlineStatus();
@@ -1114,12 +1121,8 @@ namespace GPS_Splitter
             {
                 m_HTTPServer = new HTTPServer(m_HTTPServerParameter.ip,m_HTTPServerParameter.port, m_HTTPServerParameter.serverroot);
                 m_HTTPServer.inputDataEvent += new inputDataHandler(httpserver_inputDataEvent);
-                try {
-                    m_HTTPServer.start();
-                } catch (Win32Exception we) {
-                    ShowMsg (">>>> " + we.Message);
+                if (!startInput (m_HTTPServer))
                     return;
-                }
                 Console.WriteLine ("HTTPServer startet");
                 
                 setOnlineStatus();
@@ -1347,8 +1350,8 @@ namespace GPS_Splitter
             if (ocf.ShowDialog () == DialogResult.OK) {
                 // A new name that another channel already has is refused, as in AddButton_Click,
                 // before the old row is touched.
-                string name = ocf.getOutputChannel().m_Name;
-                if (name != cr["Name"].ToString() && m_OutputChannels.ContainsKey (name)) {
+                oc = ocf.getOutputChannel();
+                if (oc.m_Name != cr["Name"].ToString() && m_OutputChannels.ContainsKey (oc.m_Name)) {
                     MessageBox.Show(this, "Duplicate object: The specified resource is not available",
                         "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
@@ -1365,8 +1368,6 @@ namespace GPS_Splitter
                 // modified channel moves to the last row of the grid.
                 OutputDataSet.Tables["OutputDataTable"].AcceptChanges();
 
-                oc = ocf.getOutputChannel();                
-                
                 // add to datatable
                 System.Data.DataRow newRow = OutputDataTable.NewRow();
                 newRow["Type"] = typeToString (oc.m_ChannelType);
